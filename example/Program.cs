@@ -5,11 +5,13 @@ using System.Globalization;
 using System.Linq;
 using MelonLoader;
 using UnityEngine;
+using UnityEngine.InputSystem;
 
 public static class Program
 {
     static MelonMod mod;
     static readonly Il2Cpp.PlayerXp run = new Il2Cpp.PlayerXp();
+    static Vector2 mouse;
 
     public static void Main()
     {
@@ -26,6 +28,7 @@ public static class Program
         if (mod != null) return;
         Screen.width = 1920;
         Screen.height = 1080;
+        Mouse.current = new Mouse();
         new Font("NotoSansSC-ExtraBold");
         new Font("Arial");
         new Font("PixelDigits", false);
@@ -58,6 +61,26 @@ public static class Program
                 Frame();
                 int[] parts = Components(gold);
                 return "gold " + string.Join(" ", parts) + ", total " + parts.Sum() + "\n";
+            case "key":
+                Frame(new Event { type = EventType.KeyDown, keyCode = KeyCode.F6 });
+                return "";
+            case "click":
+                if (!MoveMouse(numbers)) return "usage: click X Y\n";
+                Frame(MouseEvent(EventType.MouseDown), MouseEvent(EventType.MouseUp));
+                return "";
+            case "down":
+            case "drag":
+            case "up":
+                if (!MoveMouse(numbers)) return "usage: " + words[0] + " X Y\n";
+                Mouse.current.leftButton.isPressed = words[0] != "up";
+                Frame(MouseEvent(words[0] == "down" ? EventType.MouseDown : words[0] == "drag" ? EventType.MouseDrag : EventType.MouseUp));
+                return "";
+            case "show":
+                Frame();
+                var shown = GUI.Drawn.Where(d => d.text != "").Select(d => Show(d.rect.x) + "," + Show(d.rect.y) + " " + d.text + "\n");
+                var blocker = Blocker();
+                return string.Concat(shown) + (blocker == null ? "" : "blocker from " + Show(blocker.anchorMin.x) + "," +
+                    Show(blocker.anchorMin.y) + " to " + Show(blocker.anchorMax.x) + "," + Show(blocker.anchorMax.y) + "\n");
             default:
                 return "unknown command: " + words[0] + "\n";
         }
@@ -82,13 +105,36 @@ public static class Program
         gold._BonusGoldFromDifficulty_k__BackingField, gold._BonusGoldFromUnusedCharacter_k__BackingField
     };
 
-    public static void Frame()
+    // One frame: the update, each IMGUI event in turn, then the repaint.
+    public static void Frame(params Event[] events)
     {
         mod.OnUpdate();
+        foreach (var e in events)
+        {
+            Event.current = e;
+            mod.OnGUI();
+        }
         GUI.Drawn.Clear();
-        Event.current = new Event { type = EventType.Repaint };
+        Event.current = MouseEvent(EventType.Repaint);
         mod.OnGUI();
     }
 
-    static string Show(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);
+    // The click blocker's area while the blocker is shown, else null.
+    public static RectTransform Blocker()
+    {
+        var objects = Resources.FindObjectsOfTypeAll(typeof(GameObject)).Cast<GameObject>().ToList();
+        var root = objects.Find(o => o.name == "StatEditorClickBlocker" && o.activeSelf);
+        return root == null ? null : objects.Find(o => o.transform.parent == root.transform)?.GetComponent<RectTransform>();
+    }
+
+    static bool MoveMouse(float[] numbers)
+    {
+        if (numbers.Length != 2) return false;
+        mouse = new Vector2(numbers[0], numbers[1]);
+        return true;
+    }
+
+    static Event MouseEvent(EventType type) => new Event { type = type, mousePosition = mouse };
+
+    static string Show(float value) => value.ToString("0.###", CultureInfo.InvariantCulture);
 }

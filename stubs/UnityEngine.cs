@@ -32,6 +32,24 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0f, 0f);
     }
 
+    public struct Vector3
+    {
+        public float x, y, z;
+
+        public Vector3(float x, float y, float z)
+        {
+            this.x = x; this.y = y; this.z = z;
+        }
+    }
+
+    // Holds only the diagonal: the mod builds nothing but scale matrices.
+    public struct Matrix4x4
+    {
+        public float m00, m11, m22;
+
+        public static Matrix4x4 Scale(Vector3 scale) => new Matrix4x4 { m00 = scale.x, m11 = scale.y, m22 = scale.z };
+    }
+
     public struct Rect
     {
         public float x, y, width, height;
@@ -52,7 +70,8 @@ namespace UnityEngine
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
     }
 
-    public enum EventType { MouseDown, MouseUp, MouseDrag, Repaint, Used }
+    public enum EventType { MouseDown, MouseUp, MouseDrag, KeyDown, Repaint, Used }
+    public enum KeyCode { None, F6 }
     public enum TextAnchor { MiddleLeft, MiddleCenter, MiddleRight }
     public enum FontStyle { Normal, Bold }
     public enum TextClipping { Overflow, Clip }
@@ -65,6 +84,7 @@ namespace UnityEngine
         public EventType type;
         public Vector2 mousePosition;
         public int button;
+        public KeyCode keyCode;
 
         public void Use() { type = EventType.Used; }
     }
@@ -79,6 +99,7 @@ namespace UnityEngine
         // What was drawn since the host last cleared it: each box's and label's rect and text.
         public static readonly List<(Rect rect, string text)> Drawn = new List<(Rect, string)>();
         public static Color color = Color.white, contentColor = Color.white;
+        public static Matrix4x4 matrix;
 
         public static void Box(Rect position, string text, GUIStyle style) => Drawn.Add((position, text));
         public static void Label(Rect position, string text, GUIStyle style) => Drawn.Add((position, text));
