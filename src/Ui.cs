@@ -278,11 +278,11 @@ namespace StatEditor
             // Guards the division when max is not above min.
             float frac = max > min ? Mathf.Clamp01((value - min) / (max - min)) : 0f;
             float cy = r.y + r.height / 2f;
-            bool dragging = activeSlider == id || grab.Contains(MousePos);
+            bool highlighted = activeSlider == id || grab.Contains(MousePos);
             Fill(new Rect(r.x, cy - 3f, r.width, 6f), Track);
             Fill(new Rect(r.x, cy - 3f, r.width * frac, 6f), Accent);
             float hx = r.x + r.width * frac;
-            Fill(new Rect(hx - 6f, cy - 10f, 12f, 20f), dragging ? Color.white : FrameOuter);
+            Fill(new Rect(hx - 6f, cy - 10f, 12f, 20f), highlighted ? Color.white : FrameOuter);
             Fill(new Rect(hx - 2f, cy - 6f, 4f, 12f), Back);
             return value;
         }
