@@ -413,7 +413,7 @@ namespace StatEditor
                     var area = new GameObject("Area");
                     area.transform.SetParent(blockerRoot.transform, false);
                     var img = area.AddComponent<Image>();
-                    img.color = new Color(0f, 0f, 0f, 0f);   // invisible, still raycasts
+                    img.color = Color.clear;   // invisible, still raycasts
                     img.raycastTarget = true;
                     blockerRect = area.GetComponent<RectTransform>();
                 }
