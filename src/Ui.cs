@@ -30,7 +30,7 @@ namespace StatEditor
 
         static Texture2D whiteTex;
         static GUIStyle solid;
-        static bool click;                 // a left-button press happened this frame
+        static bool click;                 // a left-button press happened in this IMGUI event
         static bool sawPressed;            // saw the button actually pressed during a drag
         static int evDown, evUp, evDrag;
         static int pollPressed, pollErrors;
@@ -255,8 +255,8 @@ namespace StatEditor
         }
 
         /// <summary>A slider whose drag survives leaving the handle. Hold the button on it,
-        /// move away, the value follows; release anywhere ends the drag. The rare-missed
-        /// release case is handled by PollMouse(), which checks the real mouse button.</summary>
+        /// move away, the value follows; release anywhere ends the drag. A release that IMGUI
+        /// misses is caught by PollMouse(), which checks the real mouse button.</summary>
         static float Slider(int id, Rect r, float value, float min, float max)
         {
             // The grab area is 8px wider on each side and 4px taller above and below. A 160x20
@@ -340,7 +340,7 @@ namespace StatEditor
                     for (int i = 0; i < fonts.Count && fontIndex == -1 && saved == ""; i++)
                     {
                         // Separators are removed and case is ignored, so "NotoSansSC-ExtraBold"
-                        // becomes "notosanssc extrabold" without the space.
+                        // becomes "notosansscextrabold".
                         string n = fonts[i].name.Replace("-", "").Replace(" ", "").Replace("_", "").ToLowerInvariant();
                         if (n.Contains("notosanssc") && n.Contains("extrabold")) fontIndex = i;
                     }
